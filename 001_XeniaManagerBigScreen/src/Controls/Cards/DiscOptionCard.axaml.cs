@@ -1,0 +1,11 @@
+using Avalonia.Controls;
+
+namespace XeniaManager.BigScreen.Controls.Cards;
+
+public partial class DiscOptionCard : Avalonia.Controls.Button
+{
+    /// <summary>
+    /// Loads the markup that supplies the template, content and selected/missing classes.
+    /// </summary>
+    public DiscOptionCard() => InitializeComponent();
+}

@@ -1,0 +1,63 @@
+using System.CodeDom.Compiler;
+using XeniaManager.BigScreen.Controls.Cards;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
+using Avalonia.Controls.Shapes;
+using Avalonia.Controls.Templates;
+using Avalonia.Data;
+using Avalonia.Data.Core;
+using Avalonia.Data.Core.Plugins;
+using Avalonia.Interactivity;
+using Avalonia.Markup.Xaml;
+using Avalonia.Markup.Xaml.MarkupExtensions;
+using Avalonia.Markup.Xaml.Styling;
+using Avalonia.Media;
+using Avalonia.Media.Transformation;
+using Avalonia.Metadata;
+using Avalonia.Styling;
+using XeniaManager.BigScreen.ViewModels.Items;
+using XeniaManager.BigScreen.ViewModels.Modals;
+
+namespace XeniaManager.BigScreen.Views.Modals;
+
+public class DiscSelectionView : UserControl
+{
+    [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.1.1.0")]
+    internal ItemsControl DiscList;
+
+    public DiscSelectionView()
+    {
+        InitializeComponent();
+
+        ((Avalonia.Interactivity.Interactive)DiscList).AddHandler<RoutedEventArgs>(
+            Button.ClickEvent,
+            OnDiscClick,
+            Avalonia.Interactivity.RoutingStrategies.Bubble,
+            handledEventsToo: false);
+    }
+
+    private void OnDiscClick(object? sender, RoutedEventArgs e)
+    {
+        if (e.Source is Control { DataContext: DiscOptionItemViewModel row }
+            && DataContext is DiscSelectionViewModel vm)
+        {
+            vm.SelectDisc(row);
+        }
+    }
+
+
+    [GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "12.1.1.0")]
+    [global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
+    public void InitializeComponent(bool loadXaml = true)
+    {
+        if (loadXaml)
+        {
+            AvaloniaXamlLoader.Load(this);
+        }
+        var nameScope = this.FindNameScope();
+        DiscList = nameScope != null ? nameScope.Find<ItemsControl>("DiscList") : null;
+    }
+
+
+}
