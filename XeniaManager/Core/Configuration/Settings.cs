@@ -1,3 +1,4 @@
+using System.Text.Json.Serialization;
 using XeniaManager.Core.Models;
 
 namespace XeniaManager.Core.Configuration;
@@ -31,5 +32,6 @@ public class Settings
 
     public void Save() => Json.Write(FilePath, this);
 
+    [JsonIgnore]
     public IEnumerable<XeniaVersion> InstalledBuilds => Enum.GetValues<XeniaVersion>().Where(Versions.ContainsKey);
 }

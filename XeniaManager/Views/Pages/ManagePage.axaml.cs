@@ -266,12 +266,13 @@ public partial class ManagePage : UserControl
     }
 
     /// <summary>
-    /// Item of the profile selector: the gamertag, with the XUID as tooltip
+    /// Item of the profile selector: the gamertag, with the XUID as tooltip. The selection box asks
+    /// for one with no profile while none is selected.
     /// </summary>
-    private static Control BuildProfileItem(ProfileDisplayInfo profile)
+    private static Control BuildProfileItem(ProfileDisplayInfo? profile)
     {
-        TextBlock gamertag = new TextBlock { Text = profile.Gamertag, VerticalAlignment = VerticalAlignment.Center };
-        ToolTip.SetTip(gamertag, profile.DisplayXuid);
+        TextBlock gamertag = new TextBlock { Text = profile?.Gamertag, VerticalAlignment = VerticalAlignment.Center };
+        ToolTip.SetTip(gamertag, profile?.DisplayXuid);
         return gamertag;
     }
 
