@@ -12,12 +12,12 @@ namespace XeniaManager.BigScreen.Controls.Primitives;
 public class IconStat : UserControl
 {
     public static readonly StyledProperty<Symbol> IconProperty = AvaloniaProperty.Register<IconStat, Symbol>(nameof(Icon));
-    public static readonly StyledProperty<object?> StatProperty = AvaloniaProperty.Register<IconStat, object?>(nameof(Stat));
+    public static readonly StyledProperty<string?> StatProperty = AvaloniaProperty.Register<IconStat, string?>(nameof(Stat));
     public static readonly StyledProperty<double> IconSizeProperty = AvaloniaProperty.Register<IconStat, double>(nameof(IconSize), 20);
     public static readonly StyledProperty<double> SpacingProperty = AvaloniaProperty.Register<IconStat, double>(nameof(Spacing), 8);
 
     public Symbol Icon { get => GetValue(IconProperty); set => SetValue(IconProperty, value); }
-    public object? Stat { get => GetValue(StatProperty); set => SetValue(StatProperty, value); }
+    public string? Stat { get => GetValue(StatProperty); set => SetValue(StatProperty, value); }
     public double IconSize { get => GetValue(IconSizeProperty); set => SetValue(IconSizeProperty, value); }
     public double Spacing { get => GetValue(SpacingProperty); set => SetValue(SpacingProperty, value); }
 

@@ -7,6 +7,6 @@ public partial class GamertagEntryView : UserControl
     public GamertagEntryView()
     {
         InitializeComponent();
-        AttachedToVisualTree += (_, _) => GamertagBox.Focus();
+        Loaded += (_, _) => GamertagBox.Focus();
     }
 }
