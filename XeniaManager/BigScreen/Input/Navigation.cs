@@ -20,6 +20,8 @@ public interface INavigable
 {
     bool Navigate(NavigationAction action);
 
-    /// <summary>An item of the screen was clicked or tapped</summary>
-    void Choose(object item);
+    /// <summary>An item of the screen was clicked or tapped; screens whose views handle their own clicks ignore it</summary>
+    void Choose(object item)
+    {
+    }
 }

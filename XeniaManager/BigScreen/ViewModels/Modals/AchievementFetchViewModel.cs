@@ -72,8 +72,4 @@ public partial class AchievementFetchViewModel : ObservableObject, INavigable
                 return false;
         }
     }
-
-    public void Choose(object item)
-    {
-    }
 }

@@ -58,8 +58,4 @@ public class DiscSelectionViewModel : INavigable
                 return false;
         }
     }
-
-    public void Choose(object item)
-    {
-    }
 }

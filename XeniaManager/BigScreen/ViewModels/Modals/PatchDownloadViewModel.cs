@@ -109,8 +109,4 @@ public partial class PatchDownloadViewModel : ObservableObject, INavigable
                 return false;
         }
     }
-
-    public void Choose(object item)
-    {
-    }
 }

@@ -113,10 +113,6 @@ public partial class GamertagEntryViewModel : ObservableObject, INavigable
         }
         return false;
     }
-
-    public void Choose(object item)
-    {
-    }
 }
 
 /// <summary>
@@ -150,9 +146,5 @@ public class ControllersViewModel : INavigable
             Gamepads[i].IsSelected = i == _index;
         }
         return true;
-    }
-
-    public void Choose(object item)
-    {
     }
 }

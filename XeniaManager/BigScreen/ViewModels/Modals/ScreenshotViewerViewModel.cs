@@ -48,8 +48,4 @@ public partial class ScreenshotViewerViewModel : ObservableObject, INavigable
         }
         return false;
     }
-
-    public void Choose(object item)
-    {
-    }
 }
