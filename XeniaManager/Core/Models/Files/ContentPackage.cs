@@ -37,18 +37,20 @@ public class ContentPackage
     /// </summary>
     public static ContentPackage Read(string path)
     {
-        byte[] data = File.ReadAllBytes(path);
-        if (data.Length < 0x171A || !Magics.Contains(Encoding.ASCII.GetString(data, 0, 4)))
+        using FileStream file = File.OpenRead(path);
+        byte[] data = new byte[0x171A];
+        if (file.ReadAtLeast(data, data.Length, false) < data.Length || !Magics.Contains(Encoding.ASCII.GetString(data, 0, 4)))
         {
             throw new InvalidDataException($"{Path.GetFileName(path)} is not a game package");
         }
-        int thumbnailSize = (int)BinaryPrimitives.ReadUInt32BigEndian(data.AsSpan(0x1712));
+        // The thumbnail follows the header; only the header and the thumbnail are read, not the whole package
+        byte[] thumbnail = new byte[Math.Clamp(BinaryPrimitives.ReadUInt32BigEndian(data.AsSpan(0x1712)), 0, 1 << 20)];
         return new ContentPackage
         {
             ContentType = BinaryPrimitives.ReadUInt32BigEndian(data.AsSpan(0x344)),
             TitleId = BinaryPrimitives.ReadUInt32BigEndian(data.AsSpan(0x360)).ToString("X8"),
             DisplayName = Encoding.BigEndianUnicode.GetString(data, 0x411, 128).Split('\0')[0],
-            Thumbnail = thumbnailSize > 0 && 0x171A + thumbnailSize <= data.Length ? data.AsSpan(0x171A, thumbnailSize).ToArray() : null
+            Thumbnail = thumbnail.Length > 0 && file.ReadAtLeast(thumbnail, thumbnail.Length, false) == thumbnail.Length ? thumbnail : null
         };
     }
 }
