@@ -54,23 +54,18 @@ public class LibraryGameViewModel : SelectableItem
     /// </summary>
     public void Refresh() => OnPropertyChanged(string.Empty);
 
-    public static Bitmap? LoadBitmap(string? path)
-    {
-        try
-        {
-            return path != null && File.Exists(path) ? new Bitmap(path) : null;
-        }
-        catch (Exception exception) when (exception is IOException or ArgumentException or InvalidOperationException or NotSupportedException)
-        {
-            return null;
-        }
-    }
+    public static Bitmap? LoadBitmap(string? path) => path != null && File.Exists(path) ? LoadBitmap(() => new Bitmap(path)) : null;
 
-    public static Bitmap? LoadBitmap(byte[]? data)
+    public static Bitmap? LoadBitmap(byte[]? data) => data == null ? null : LoadBitmap(() => new Bitmap(new MemoryStream(data)));
+
+    /// <summary>
+    /// An image that can't be read or decoded shows as no image
+    /// </summary>
+    private static Bitmap? LoadBitmap(Func<Bitmap> load)
     {
         try
         {
-            return data == null ? null : new Bitmap(new MemoryStream(data));
+            return load();
         }
         catch (Exception exception) when (exception is IOException or ArgumentException or InvalidOperationException or NotSupportedException)
         {

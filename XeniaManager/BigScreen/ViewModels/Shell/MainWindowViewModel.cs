@@ -25,7 +25,6 @@ public partial class MainWindowViewModel : ObservableObject, INavigable
     [ObservableProperty] private ProfileItemViewModel? _currentProfile;
     [ObservableProperty] private GameDetailsViewModel? _details;
     [ObservableProperty] [NotifyPropertyChangedFor(nameof(HasMessage))] private string? _message;
-    [ObservableProperty] [NotifyPropertyChangedFor(nameof(TopModal), nameof(HasModal))] private int _modalCount;
 
     public MainWindowViewModel(Settings settings, GamepadService? gamepads = null)
     {
@@ -40,6 +39,11 @@ public partial class MainWindowViewModel : ObservableObject, INavigable
             new MenuItemViewModel { Icon = Symbol.XboxController, Title = Strings.Get("Options.Controllers"), Run = () => Push(new ControllersViewModel(Gamepads?.Slots ?? new List<GamepadInfo>())) },
             new MenuItemViewModel { Icon = Symbol.Grid, Title = Strings.Get("Options.Layout"), Run = ToggleLayout },
             new MenuItemViewModel { Icon = Symbol.SignOut, Title = Strings.Get("Options.Exit"), Run = () => RequestClose?.Invoke() }
+        };
+        Modals.CollectionChanged += (_, _) =>
+        {
+            OnPropertyChanged(nameof(TopModal));
+            OnPropertyChanged(nameof(HasModal));
         };
         SelectGame(Games.Count > 0 ? 0 : -1);
     }
@@ -64,13 +68,11 @@ public partial class MainWindowViewModel : ObservableObject, INavigable
     public void Push(INavigable modal)
     {
         Modals.Add(modal);
-        ModalCount = Modals.Count;
     }
 
     public void Close(INavigable modal)
     {
         Modals.Remove(modal);
-        ModalCount = Modals.Count;
     }
 
     public void OpenProfilePicker() => Push(new ProfilePickerViewModel(this));
@@ -99,13 +101,22 @@ public partial class MainWindowViewModel : ObservableObject, INavigable
         Settings.Save();
         OnPropertyChanged(nameof(IsListLayout));
         OnPropertyChanged(nameof(IsGridLayout));
+        LoadDetails();
     }
 
     private void SelectGame(int index)
     {
         _gameIndex = SelectableItem.Move(Games, index, 0);
         OnPropertyChanged(nameof(SelectedGame));
-        if (SelectedGame != null && Details?.GameInfo != SelectedGame)
+        LoadDetails();
+    }
+
+    /// <summary>
+    /// Loads the selected game's details from the game database; only the list layout shows them
+    /// </summary>
+    private void LoadDetails()
+    {
+        if (IsListLayout && SelectedGame != null && Details?.GameInfo != SelectedGame)
         {
             Details = new GameDetailsViewModel(SelectedGame);
             _ = Details.LoadAsync(new GameDatabase(Settings));
