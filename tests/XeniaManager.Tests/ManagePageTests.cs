@@ -148,9 +148,11 @@ public class ManagePageTests
         home.Write("Emulators/Canary/content/E000000000000001/Account", "Player One");
         home.Write("Emulators/Canary/content/NOTAPROFILE00000/Account", "Nobody");
         page.LoadProfiles();
+        new Avalonia.Controls.Window { Content = new XeniaManager.Views.Pages.ManagePage { DataContext = page } }.Show();
 
         page.AutomaticSaveBackup = true;
         page.SelectedProfile = Assert.Single(page.Profiles);
+        page.LoadProfiles();
 
         Assert.Equal("Player One", page.SelectedProfile!.Gamertag);
         Assert.Contains("E000000000000001", page.SelectedProfile.DisplayXuid);
