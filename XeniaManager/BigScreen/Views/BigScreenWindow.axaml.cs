@@ -4,6 +4,7 @@ using Avalonia.Interactivity;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
 using XeniaManager.BigScreen.Input;
+using XeniaManager.BigScreen.ViewModels.Modals;
 using XeniaManager.BigScreen.ViewModels.Shell;
 using XeniaManager.Core.Configuration;
 
@@ -46,6 +47,12 @@ public partial class BigScreenWindow : Window
             _gamepads.Dispose();
         };
     }
+
+    /// <summary>
+    /// The gallery's arrows move by the screenshots that its wrap panel fits in a row
+    /// </summary>
+    private void OnGallerySizeChanged(object? sender, SizeChangedEventArgs e) =>
+        ((GalleryPaneViewModel)((Control)sender!).DataContext!).GridColumns = Math.Max(1, (int)(e.NewSize.Width / (320 + 16)));
 
     private void OnKeyDown(object? sender, KeyEventArgs e)
     {
