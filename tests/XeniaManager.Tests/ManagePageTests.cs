@@ -1,9 +1,12 @@
 using System.IO.Compression;
+using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.VisualTree;
 using XeniaManager.Core;
 using XeniaManager.Core.Configuration;
 using XeniaManager.Core.Models;
 using XeniaManager.Core.ViewModels;
+using XeniaManager.Views.Pages;
 
 namespace XeniaManager.Tests;
 
@@ -148,12 +151,14 @@ public class ManagePageTests
         home.Write("Emulators/Canary/content/E000000000000001/Account", "Player One");
         home.Write("Emulators/Canary/content/NOTAPROFILE00000/Account", "Nobody");
         page.LoadProfiles();
-        new Avalonia.Controls.Window { Content = new XeniaManager.Views.Pages.ManagePage { DataContext = page } }.Show();
+        Window window = new Window { Content = new ManagePage { DataContext = page } };
+        window.Show();
 
         page.AutomaticSaveBackup = true;
         page.SelectedProfile = Assert.Single(page.Profiles);
         page.LoadProfiles();
 
+        Assert.Same(page.SelectedProfile, window.GetVisualDescendants().OfType<ComboBox>().Single().SelectedItem);
         Assert.Equal("Player One", page.SelectedProfile!.Gamertag);
         Assert.Contains("E000000000000001", page.SelectedProfile.DisplayXuid);
         Settings saved = Settings.Load();
