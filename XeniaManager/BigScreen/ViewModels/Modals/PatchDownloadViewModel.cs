@@ -82,7 +82,7 @@ public partial class PatchDownloadViewModel : ObservableObject, INavigable
         PatchDownloadItemViewModel item = Results[_index];
         try
         {
-            await CodeHostClient.DownloadAsync(item.File.DownloadUrl, Path.Combine(AppPaths.Build(_game.Game.XeniaVersion), "patches", item.File.Name));
+            await CodeHostClient.DownloadAsync(item.File.DownloadUrl, Path.Combine(AppPaths.Build(_game.Game.XeniaVersion), "patches", Path.GetFileName(item.File.Name)));
             item.Badge = Strings.Get("GameModal.Patches.Download.Done");
         }
         catch (Exception exception) when (exception is HttpRequestException or TaskCanceledException or IOException)
