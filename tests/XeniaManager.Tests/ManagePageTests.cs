@@ -49,6 +49,13 @@ public class ManagePageTests
         Assert.True(page is { CanaryUpdate: true, CanaryCheckForUpdates: false, MousehookUpdate: false, MousehookCheckForUpdates: true });
         await page.UpdateCanaryCommand.ExecuteAsync(null);
         Assert.True(page is { CanaryVersion: "v1.1.0", CanaryUpdate: false, CanaryCheckForUpdates: true });
+
+        home.Settings.Versions[XeniaVersion.Netplay] = "v1.0.0";
+        page.UseNetplayNightly = true;
+        await page.CheckForUpdatesNetplayCommand.ExecuteAsync(null);
+        Assert.True(page.NetplayUpdate);
+        page.UseNetplayNightly = false;
+        Assert.True(page is { NetplayUpdate: false, NetplayCheckForUpdates: true });
     }
 
     [AvaloniaFact]
