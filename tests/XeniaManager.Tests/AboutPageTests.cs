@@ -18,6 +18,10 @@ public class AboutPageTests
 
         Assert.True(about is { UpdateManagerButtonVisible: true, CheckForUpdatesButtonVisible: false });
         Assert.Contains("v1.2.0-beta", about.DownloadProgressStatus);
+        about.UseExperimentalBuilds = false;
+        Assert.True(about is { UpdateManagerButtonVisible: false, CheckForUpdatesButtonVisible: true });
+        about.UseExperimentalBuilds = true;
+        await about.CheckForUpdatesCommand.ExecuteAsync(null);
         Assert.True(Settings.Load().UseExperimentalBuilds);
         await about.UpdateXeniaManagerCommand.ExecuteAsync(null);
         Assert.Equal("Xenia Manager v1.2.0-beta\n", File.ReadAllText(Path.Combine(program, "release-notes.txt")));

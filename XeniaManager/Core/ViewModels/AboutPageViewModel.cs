@@ -54,6 +54,10 @@ public partial class AboutPageViewModel : ObservableObject
             _settings.UseExperimentalBuilds = value;
             _settings.Save();
             OnPropertyChanged();
+            // An update found in the other release source is not offered
+            _update = null;
+            CheckForUpdatesButtonVisible = true;
+            UpdateManagerButtonVisible = false;
         }
     }
 
@@ -114,7 +118,7 @@ public partial class AboutPageViewModel : ObservableObject
             IsDownloading = false;
             Restart();
         }
-        catch (Exception exception) when (exception is HttpRequestException or IOException or InvalidDataException or TaskCanceledException)
+        catch (Exception exception) when (exception is HttpRequestException or IOException or InvalidDataException or TaskCanceledException or UnauthorizedAccessException)
         {
             DownloadProgressStatus = Strings.Get("AboutPage.Status.Failed", exception.Message);
         }
