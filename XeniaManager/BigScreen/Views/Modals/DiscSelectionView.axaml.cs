@@ -1,19 +1,5 @@
-using XeniaManager.BigScreen.Controls.Cards;
-using Avalonia;
 using Avalonia.Controls;
-using Avalonia.Controls.Primitives;
-using Avalonia.Controls.Shapes;
-using Avalonia.Controls.Templates;
-using Avalonia.Data;
-using Avalonia.Data.Core;
-using Avalonia.Data.Core.Plugins;
 using Avalonia.Interactivity;
-using Avalonia.Markup.Xaml.MarkupExtensions;
-using Avalonia.Markup.Xaml.Styling;
-using Avalonia.Media;
-using Avalonia.Media.Transformation;
-using Avalonia.Metadata;
-using Avalonia.Styling;
 using XeniaManager.BigScreen.ViewModels.Items;
 using XeniaManager.BigScreen.ViewModels.Modals;
 
@@ -25,11 +11,7 @@ public partial class DiscSelectionView : UserControl
     {
         InitializeComponent();
 
-        ((Avalonia.Interactivity.Interactive)DiscList).AddHandler<RoutedEventArgs>(
-            Button.ClickEvent,
-            OnDiscClick,
-            Avalonia.Interactivity.RoutingStrategies.Bubble,
-            handledEventsToo: false);
+        DiscList.AddHandler(Button.ClickEvent, OnDiscClick, RoutingStrategies.Bubble);
     }
 
     private void OnDiscClick(object? sender, RoutedEventArgs e)
