@@ -14,9 +14,9 @@ public class XeniaVersionToIconConverter : IValueConverter
 
     public object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture) => value switch
     {
-        XeniaVersion.Canary => (Symbol)2009,
-        XeniaVersion.Netplay => (Symbol)149,
-        XeniaVersion.Mousehook => (Symbol)165,
+        XeniaVersion.Canary => Symbol.XboxController,
+        XeniaVersion.Netplay => Symbol.Globe,
+        XeniaVersion.Mousehook => Symbol.Keyboard,
         _ => Symbol.Games
     };
 

@@ -23,26 +23,22 @@ namespace XeniaManager.Views.Pages;
 /// </summary>
 public partial class ManagePage : UserControl
 {
-    /// <summary>
-    /// The icons are cast from integer values of the Symbol enum, so the constant names are the
-    /// only description of each glyph.
-    /// </summary>
-    private const Symbol EmulatorIcon = (Symbol)12;
-    private const Symbol CanaryIcon = (Symbol)2009;
-    private const Symbol DownloadIcon = (Symbol)432;
-    private const Symbol UpdateIcon = (Symbol)448;
-    private const Symbol CheckForUpdatesIcon = (Symbol)447;
-    private const Symbol UninstallIcon = (Symbol)308;
-    private const Symbol NetplayIcon = (Symbol)149;
-    private const Symbol MousehookIcon = (Symbol)165;
-    private const Symbol RedownloadIcon = (Symbol)475;
-    private const Symbol ClearCacheIcon = (Symbol)1642;
-    private const Symbol ExportLogsIcon = (Symbol)119;
-    private const Symbol ManagementIcon = (Symbol)169;
-    private const Symbol ProfilesIcon = (Symbol)1385;
-    private const Symbol EditConfigIcon = (Symbol)257;
-    private const Symbol SaveBackupIcon = (Symbol)2112;
-    private const Symbol UnifiedFolderIcon = (Symbol)141;
+    private const Symbol EmulatorIcon = Symbol.Apps;
+    private const Symbol CanaryIcon = Symbol.XboxController;
+    private const Symbol DownloadIcon = Symbol.ArrowDownload;
+    private const Symbol UpdateIcon = Symbol.ArrowSyncCircle;
+    private const Symbol CheckForUpdatesIcon = Symbol.ArrowSync;
+    private const Symbol UninstallIcon = Symbol.UninstallApp;
+    private const Symbol NetplayIcon = Symbol.Globe;
+    private const Symbol MousehookIcon = Symbol.Keyboard;
+    private const Symbol RedownloadIcon = Symbol.ArrowRepeatAll;
+    private const Symbol ClearCacheIcon = Symbol.DeleteLines;
+    private const Symbol ExportLogsIcon = Symbol.DocumentCopy;
+    private const Symbol ManagementIcon = Symbol.Library;
+    private const Symbol ProfilesIcon = Symbol.PersonInfo;
+    private const Symbol EditConfigIcon = Symbol.Settings;
+    private const Symbol SaveBackupIcon = Symbol.PersonWalking;
+    private const Symbol UnifiedFolderIcon = Symbol.Folder;
 
     public ManagePage() => InitializeLayout();
 
