@@ -2,7 +2,7 @@ using Avalonia.Controls;
 
 namespace XeniaManager.BigScreen.Controls.Cards;
 
-public partial class DiscOptionCard : Avalonia.Controls.Button
+public partial class DiscOptionCard : Button
 {
     /// <summary>
     /// Loads the markup that supplies the template, content and selected/missing classes.

@@ -1,10 +1,4 @@
 using Avalonia.Controls;
-using Avalonia.Controls.Presenters;
-using Avalonia.Controls.Primitives;
-using Avalonia.Controls.Templates;
-using Avalonia.Layout;
-using Avalonia.Media;
-using FluentIcons.Avalonia.Fluent;
 
 namespace XeniaManager.BigScreen.Controls.Cards;
 

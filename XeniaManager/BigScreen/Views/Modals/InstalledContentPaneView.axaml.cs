@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using XeniaManager.BigScreen.Controls.Cards;
 namespace XeniaManager.BigScreen.Views.Modals;
 
 public partial class InstalledContentPaneView : UserControl
