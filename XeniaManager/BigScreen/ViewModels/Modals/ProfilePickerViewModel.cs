@@ -125,7 +125,6 @@ public class ControllersViewModel : INavigable
     public ControllersViewModel(List<GamepadInfo> gamepads)
     {
         Gamepads = gamepads;
-        _index = 0;
         for (int i = 0; i < gamepads.Count; i++)
         {
             gamepads[i].IsSelected = i == 0;
