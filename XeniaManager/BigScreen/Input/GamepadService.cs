@@ -25,7 +25,7 @@ public unsafe class GamepadService : IDisposable
 
     private readonly bool _available;
     private readonly Dictionary<SDL_JoystickID, nint> _open = new Dictionary<SDL_JoystickID, nint>();
-    private readonly HashSet<(SDL_JoystickID, NavigationAction)> _held = new HashSet<(SDL_JoystickID, NavigationAction)>();
+    private readonly HashSet<(SDL_JoystickID, SDL_GamepadButton)> _held = new HashSet<(SDL_JoystickID, SDL_GamepadButton)>();
 
     public List<GamepadInfo> Slots { get; } = Enumerable.Range(1, 4).Select(slot => new GamepadInfo { Slot = slot, Name = Strings.Get("Controllers.Slot", slot) }).ToList();
 
@@ -102,14 +102,13 @@ public unsafe class GamepadService : IDisposable
                 _ => false
             };
             // Start and A share an action, so a press counts once per button
-            (SDL_JoystickID, NavigationAction) key = (id, action + 100 * (int)button);
-            if (down && _held.Add(key))
+            if (down && _held.Add((id, button)))
             {
                 ActionPressed?.Invoke(action);
             }
             else if (!down)
             {
-                _held.Remove(key);
+                _held.Remove((id, button));
             }
         }
     }
